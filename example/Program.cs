@@ -19,15 +19,21 @@ namespace RecipeHelper.Example {
 					inventory.Add(args[i]);
 				}
 			}
+			World world;
 			try {
-				World.FillCatalogs();
-				inventory.ForEach(argument => World.Pickup(argument.Split('=')[0]));
+				world = new World(inventory);
 			} catch (ArgumentException e) {
 				Console.Error.WriteLine(e.Message);
 				return 1;
 			}
 
-			using var world = new World(inventory);
+			using (world) {
+				Run(world, inventory, click);
+			}
+			return 0;
+		}
+
+		private static void Run(World world, List<string> inventory, int click) {
 			Console.WriteLine($"Options menu: \"{ModSettingsManager.Description}\", icon {(ModSettingsManager.Icon ? $"{ModSettingsManager.Icon.texture.width}x{ModSettingsManager.Icon.texture.height}" : "none")}");
 			ModSettingsManager.Options.ForEach(option => Console.WriteLine("  " + option));
 			Console.WriteLine($"Screen {Screen.width}x{Screen.height}; inventory: {(inventory.Count > 0 ? string.Join(" ", inventory) : "empty")}");
@@ -44,7 +50,6 @@ namespace RecipeHelper.Example {
 			KeyCode key = ((KeyboardShortcut)dumpKey.Entry.BoxedValue).MainKey;
 			Console.WriteLine($"Pressing {key}.");
 			World.Press(key);
-			return 0;
 		}
 
 		private static void Print(World world) {

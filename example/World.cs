@@ -29,7 +29,6 @@ namespace RecipeHelper.Example {
 		private static readonly (string Name, string Display)[] EquipmentTable = { ("Fuel", "Fuel Array"), ("Preon", "Preon Accumulator") };
 		private const ItemTag AcceptedByRecipes = (ItemTag)30;
 
-		public readonly RecipeHelperPlugin Plugin;
 		public readonly HUD Hud;
 		public readonly CharacterMaster Player;
 		public readonly CraftingPanel Panel;
@@ -50,7 +49,7 @@ namespace RecipeHelper.Example {
 			ModSettingsManager.Options.Clear();
 			ModSettingsManager.Description = null;
 			ModSettingsManager.Icon = null;
-			Plugin = Root("BepInEx_Manager").AddComponent<RecipeHelperPlugin>();
+			Root("BepInEx_Manager").AddComponent<RecipeHelperPlugin>();
 
 			Root("Run").AddComponent<Run>();
 			GameObject player = Root("PlayerMaster");
