@@ -10,8 +10,8 @@ namespace RecipeHelper {
 		private int lastChildCount;
 
 		private void Awake() {
-			this.hud = base.GetComponent<HUD>();
-			CraftingPanelWatcher.Log($"watching HUD '{base.name}'");
+			hud = GetComponent<HUD>();
+			Log($"watching HUD '{name}'");
 		}
 
 		private static void Log(string message) {
@@ -21,12 +21,12 @@ namespace RecipeHelper {
 		}
 
 		private void Update() {
-			Transform transform = hud ? hud.mainContainer.transform : null;
-			if (!transform || transform.childCount == lastChildCount) {
+			Transform container = hud ? hud.mainContainer.transform : null;
+			if (!container || container.childCount == lastChildCount) {
 				return;
 			}
-			lastChildCount = transform.childCount;
-			foreach (CraftingPanel panel in transform.GetComponentsInChildren<CraftingPanel>(true)) {
+			lastChildCount = container.childCount;
+			foreach (CraftingPanel panel in container.GetComponentsInChildren<CraftingPanel>(true)) {
 				Log($"found CraftingPanel '{panel.name}' active={panel.gameObject.activeInHierarchy} sidebar={(bool)panel.GetComponent<RecipeSidebar>()}");
 				if (!panel.GetComponent<RecipeSidebar>()) {
 					panel.gameObject.AddComponent<RecipeSidebar>().Init(hud);
