@@ -44,11 +44,10 @@ namespace RecipeHelper {
 		}
 
 		private static void Dump() {
-			RoR2.Inventory inventory = LocalUserManager.GetFirstLocalUser()?.cachedMaster ? LocalUserManager.GetFirstLocalUser().cachedMaster.inventory : null;
-			RecipePlanner p = RecipeBook.Planner;
+			Inventory inventory = LocalUserManager.GetFirstLocalUser()?.cachedMaster ? LocalUserManager.GetFirstLocalUser().cachedMaster.inventory : null;
 			InventorySnapshot state = InventorySnapshot.FromInventory(inventory);
 			Log.LogInfo($"Recipe dump: {CraftableCatalog.GetAllRecipes().Length} recipes, inventory: {state}");
-			foreach (CraftPlan plan in p.Plan(state, Settings.MaxChainSteps.Value, StateBudget)) {
+			foreach (CraftPlan plan in RecipeBook.Planner.Plan(state, Settings.MaxChainSteps.Value, StateBudget)) {
 				Log.LogInfo($"  {PickupCatalog.GetPickupDef(plan.Result)?.internalName} in {plan.Steps.Count}: {string.Join(" ; ", plan.Steps.ConvertAll(s => string.Join("+", System.Array.ConvertAll(s.Ingredients, i => PickupCatalog.GetPickupDef(i)?.internalName)) + "->" + PickupCatalog.GetPickupDef(s.Result)?.internalName))}");
 			}
 		}
