@@ -7,12 +7,12 @@ using UnityEngine.UI;
 
 namespace RecipeHelper {
 	[BepInPlugin(PluginGUID, PluginName, PluginVersion)]
-	[BepInDependency("com.rune580.riskofoptions", BepInDependency.DependencyFlags.SoftDependency)]
+	[BepInDependency(RiskOfOptionsCompat.GUID, BepInDependency.DependencyFlags.SoftDependency)]
 	public class RecipeHelperPlugin : BaseUnityPlugin {
 		public const string PluginGUID = "lanrizo.RecipeHelper";
 		public const string PluginName = "RecipeHelper";
 		public const string PluginVersion = "1.0.0";
-		private const int StateBudget = 20000;
+		internal const int StateBudget = 20000;
 
 		internal static ManualLogSource Log;
 		internal static PluginConfig Settings;

@@ -145,7 +145,7 @@ namespace RecipeHelper
                 ? EverythingSnapshot()
                 : InventorySnapshot.FromInventory(inventory);
             int searchDepth = settings.DebugAlwaysShow.Value ? 1 : settings.MaxChainSteps.Value;
-            Plans = planner.Plan(snapshot, searchDepth, 20000);
+            Plans = planner.Plan(snapshot, searchDepth, RecipeHelperPlugin.StateBudget);
 
             if (planner.HitBudget && settings.DebugLogging.Value)
             {
