@@ -11,7 +11,7 @@ namespace RecipeHelper {
 		public const string Hint = "Click a row to put its first craft in the slots.";
 
 		private const float ResultSize = 44f;
-		private const float NextSize = 24f;
+		private const float CraftSize = 24f;
 		private const int MaxAlternateNames = 3;
 		private static readonly Color RowHover = new Color(1f, 1f, 1f, 0.09f);
 		private static readonly Color RowInSlots = new Color32(143, 163, 199, 41);
@@ -25,11 +25,10 @@ namespace RecipeHelper {
 				new SidebarBlock { Build = (RectTransform parent, float width) => Ui.Text(parent, Hint, 12f, Ui.Muted) }
 			};
 			foreach (CraftPlan plan in plans) {
-				CraftPlan captured = plan;
 				blocks.Add(new SidebarBlock {
 					Group = GroupLabel(plan.Steps.Count),
 					Results = 1,
-					Build = (RectTransform parent, float width) => Row(parent, captured, StepDetail.Build(start, captured), inSlots(captured.Steps[0]), fill)
+					Build = (RectTransform parent, float width) => Row(parent, plan, StepDetail.Build(start, plan), inSlots(plan.Steps[0]), fill)
 				});
 			}
 			return blocks;
@@ -76,7 +75,7 @@ namespace RecipeHelper {
 			RectTransform line = Ui.Row(body, "Craft", 4f);
 			line.GetComponent<HorizontalLayoutGroup>().childAlignment = TextAnchor.MiddleLeft;
 			if (number > 0) {
-				Ui.Size(Ui.Text(line, number + ".", 11f, Ui.Muted).rectTransform, 14f, NextSize);
+				Ui.Size(Ui.Text(line, number + ".", 11f, Ui.Muted).rectTransform, 14f, CraftSize);
 			}
 			// Steps after the first are faded.
 			if (number > 1) {
@@ -84,18 +83,18 @@ namespace RecipeHelper {
 			}
 			for (int i = 0; i < detail.Slots.Length; i++) {
 				if (i > 0) {
-					Ui.Glyph(line, "+", NextSize);
+					Ui.Glyph(line, "+", CraftSize);
 				}
-				Ui.Tile(line, detail.Slots[i].Chosen, NextSize, detail.Slots[i].MadeByEarlierStep);
+				Ui.Tile(line, detail.Slots[i].Chosen, CraftSize, detail.Slots[i].MadeByEarlierStep);
 			}
-			Ui.Glyph(line, "→", NextSize);
-			Ui.Tile(line, detail.Step.Result, NextSize);
+			Ui.Glyph(line, "→", CraftSize);
+			Ui.Tile(line, detail.Step.Result, CraftSize);
 		}
 
 		// The other pickups the slots of this craft accept.
-		private static string AlternateNames(StepDetail next) {
+		private static string AlternateNames(StepDetail detail) {
 			var names = new List<string>();
-			foreach (SlotDetail slot in next.Slots) {
+			foreach (SlotDetail slot in detail.Slots) {
 				foreach (PickupIndex pickup in slot.Alternates) {
 					names.Add(Ui.Name(pickup));
 				}
