@@ -29,9 +29,9 @@ namespace RecipeHelper {
 				if (!def) {
 					continue;
 				}
-				bool consumed = def.canRemove && !def.hidden && count > 0;
+				bool removable = def.canRemove && !def.hidden && count > 0;
 				bool acceptedByRecipes = def.ContainsTag((ItemTag)30);
-				if ((!consumed && !acceptedByRecipes) || count <= 0) {
+				if ((!removable && !acceptedByRecipes) || count <= 0) {
 					continue;
 				}
 				counts[PickupCatalog.FindPickupIndex(item)] = count;
